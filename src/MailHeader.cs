@@ -177,10 +177,8 @@ namespace PELDEBEX.Library.Mail
         {
             var hashCode = this.DateReceived.GetHashCode();
 
-            // The hash uses the list's own GetHashCode, while Equals compares list contents. Two
-            // equal headers with separate lists can hash differently, which breaks dictionary and
-            // set lookups keyed on headers.
-            hashCode = hashCode * 397 ^ ( this.EmailFiles != null ? this.EmailFiles.GetHashCode() : 0 );
+            // Equals compares list contents, so the hash takes the list's count, not its identity.
+            hashCode = hashCode * 397 ^ ( this.EmailFiles != null ? this.EmailFiles.Count : 0 );
             hashCode = hashCode * 397 ^ this.Size.GetHashCode();
             // Each step multiplies by 397 and XORs in the next field, so the same values in a
             // different field order give a different hash. A null list or null Uid adds 0.

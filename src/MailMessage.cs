@@ -321,7 +321,7 @@ namespace PELDEBEX.Library.Mail
             const ImportBodyOptions importOptions =
                 ImportBodyOptions.KillMsoStyles | ImportBodyOptions.CleanHtmlCode | ImportBodyOptions.KeepRelativeReferences;
 
-            mailMessage.LoadBodyText( htmlFilename, messageBodyType, System.Text.Encoding.UTF8, importOptions);
+            mailMessage.LoadBodyText( htmlFilename, (global::MailBee.Mime.MessageBodyType) messageBodyType, System.Text.Encoding.UTF8, importOptions);
         }
     }
 }
