@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MailBee;
 using System.Net.Security;
 using MailBee.ImapMail;
@@ -86,5 +87,275 @@ namespace PELDEBEX.Library.Mail
         string GetFolderFullPath(string folderName);
         void UploadMessage(string folderName, string filename);
         string GetErrorDescription();
+    }
+
+    /// <summary>
+    /// IMAP provider on MailBee's IMAP client
+    /// </summary>
+    public class ImapProvider : IImapProvider
+    {
+        private Imap imap;
+
+        /// <summary>
+        /// Creates the provider with a fresh client
+        /// </summary>
+        public ImapProvider()
+        {
+            this.New();
+        }
+
+        /// <summary>
+        /// Raised on a message status from the server, such as a new message count while idling
+        /// </summary>
+        public event EventHandler<ImapMessageStatusEventArgs> MessageStatus;
+
+        /// <summary>
+        /// Raised on a server status, such as an alert
+        /// </summary>
+        public event EventHandler<ImapServerStatusEventArgs> ServerStatus;
+
+        /// <summary>
+        /// Raised when a call fails
+        /// </summary>
+        public event EventHandler<ErrorEventArgs> ErrorOccurred;
+
+        /// <summary>
+        /// The client is disposed
+        /// </summary>
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>
+        /// A failed call throws; otherwise it returns false or null
+        /// </summary>
+        public bool ThrowExceptions
+        {
+            get { return this.imap.ThrowExceptions; }
+            set { this.imap.ThrowExceptions = value; }
+        }
+
+        /// <summary>
+        /// When TLS starts
+        /// </summary>
+        public SslStartupMode SslMode
+        {
+            get { return (SslStartupMode) this.imap.SslMode; }
+            set { this.imap.SslMode = (MailBee.Security.SslStartupMode) value; }
+        }
+
+        /// <summary>
+        /// An IDLE is running
+        /// </summary>
+        public bool IsIdle
+        {
+            get { return this.imap.IsIdle; }
+        }
+
+        /// <summary>
+        /// The server offers IDLE
+        /// </summary>
+        public bool IsIdleSupported
+        {
+            get { return this.imap.IsIdleSupported; }
+        }
+
+        /// <summary>
+        /// Makes a fresh client and passes its events on
+        /// </summary>
+        public void New()
+        {
+            this.imap = new Imap();
+            this.imap.MessageStatus += ( sender, e ) => this.MessageStatus?.Invoke( this, e );
+            this.imap.ServerStatus += ( sender, e ) => this.ServerStatus?.Invoke( this, e );
+            this.imap.ErrorOccurred += ( sender, e ) => this.ErrorOccurred?.Invoke( this, e );
+            this.IsDisposed = false;
+        }
+
+        /// <summary>
+        /// Disposes the client
+        /// </summary>
+        public void Dispose()
+        {
+            this.imap.Dispose();
+            this.IsDisposed = true;
+        }
+
+        /// <summary>
+        /// Connects to the server
+        /// </summary>
+        public bool Connect( string serverName, int serverPort )
+        {
+            return this.imap.Connect( serverName, serverPort );
+        }
+
+        /// <summary>
+        /// Logs in
+        /// </summary>
+        public bool Login( string username, string password )
+        {
+            return this.imap.Login( username, password );
+        }
+
+        /// <summary>
+        /// Selects a folder
+        /// </summary>
+        public bool SelectFolder( string folderPath )
+        {
+            return this.imap.SelectFolder( folderPath );
+        }
+
+        /// <summary>
+        /// Closes the selected folder, expunging the messages marked deleted
+        /// </summary>
+        public bool CloseFolder()
+        {
+            return this.imap.Close();
+        }
+
+        /// <summary>
+        /// The UIDs of all messages in the selected folder
+        /// </summary>
+        public IList<long> Search()
+        {
+            return this.imap.Search();
+        }
+
+        /// <summary>
+        /// The UIDs in their order, in lists of at most maxcount
+        /// </summary>
+        public IList<IList<long>> GetBatchUidSet( IList<long> list, int maxcount )
+        {
+            return Batch( list, maxcount, long.MaxValue, uid => 0, ( last, uid ) => true );
+        }
+
+        /// <summary>
+        /// Builds the UID set string
+        /// </summary>
+        public string GetMessageIndexSet( IList<long> uidList )
+        {
+            return string.Join( ",", uidList );
+        }
+
+        /// <summary>
+        /// The headers of a UID set, from their envelopes
+        /// </summary>
+        public IList<MailHeader> DownloadMailHeaders( string messageIndexSet )
+        {
+            return this.imap.DownloadEnvelopes( messageIndexSet, (MailBee.ImapMail.EnvelopeParts) EnvelopeParts.MailBeeEnvelope )
+                       ?.Select( envelope => new MailHeader( envelope ) ).ToList();
+        }
+
+        /// <summary>
+        /// The headers' UIDs in order, in lists of at most maxcount messages whose sizes add up to at most
+        /// maxSize; a larger message goes in a list of its own
+        /// </summary>
+        public IList<IList<long>> GetBatchDownloadSet( IList<MailHeader> mailHeaders, int maxcount, long maxSize )
+        {
+            return Batch( mailHeaders, maxcount, maxSize, header => header.Size, ( last, header ) => true )
+                .Select( batch => (IList<long>) batch.Select( header => long.Parse( header.Uid ) ).ToList() ).ToList();
+        }
+
+        /// <summary>
+        /// The messages of a UID set
+        /// </summary>
+        public IList<IMailMessage> DownloadEntireMessages( string messageIndexSet )
+        {
+            return this.imap.DownloadEntireMessages( messageIndexSet )?.Select( message => (IMailMessage) new MailMessage( message ) ).ToList();
+        }
+
+        /// <summary>
+        /// Starts IDLE on the selected folder
+        /// </summary>
+        public IAsyncResult BeginIdle( AsyncCallback callback, object state )
+        {
+            return this.imap.BeginIdle( callback, state );
+        }
+
+        /// <summary>
+        /// Marks the messages of a UID set deleted
+        /// </summary>
+        public bool DeleteMessages( string messageIndexSet )
+        {
+            return this.imap.DeleteMessages( messageIndexSet );
+        }
+
+        /// <summary>
+        /// Asks IDLE to end
+        /// </summary>
+        public void StopIdle()
+        {
+            this.imap.StopIdle();
+        }
+
+        /// <summary>
+        /// Completes IDLE
+        /// </summary>
+        public bool EndIdle()
+        {
+            return this.imap.EndIdle();
+        }
+
+        /// <summary>
+        /// Logs out and disconnects
+        /// </summary>
+        public bool Disconnect()
+        {
+            return this.imap.Disconnect();
+        }
+
+        /// <summary>
+        /// Every folder on the server
+        /// </summary>
+        public IList<ImapMailFolder> LoadAllFolders()
+        {
+            return this.imap.DownloadFolders()?.Select( folder => new ImapMailFolder { Name = folder.Value, FullPath = folder.Key } ).ToList();
+        }
+
+        /// <summary>
+        /// The full path of the folder with that name, null when there is none
+        /// </summary>
+        public string GetFolderFullPath( string folderName )
+        {
+            return this.LoadAllFolders()?.FirstOrDefault( folder => folder.Name == folderName )?.FullPath;
+        }
+
+        /// <summary>
+        /// Appends a message file to a folder
+        /// </summary>
+        public void UploadMessage( string folderName, string filename )
+        {
+            this.imap.UploadMessage( new MailMessage( filename ).MailBeeMessage, folderName );
+        }
+
+        /// <summary>
+        /// Why the last failed call failed
+        /// </summary>
+        public string GetErrorDescription()
+        {
+            return this.imap.GetErrorDescription();
+        }
+
+        /// <summary>
+        /// Splits items in order into batches of at most maxcount whose sizes add up to at most maxSize, an
+        /// item larger than maxSize alone; follows tells whether an item may join the batch after the last
+        /// </summary>
+        internal static IList<IList<T>> Batch<T>( IEnumerable<T> items, int maxcount, long maxSize, Func<T, long> size, Func<T, T, bool> follows )
+        {
+            var batches = new List<IList<T>>();
+            IList<T> batch = null;
+            long batchSize = 0;
+            foreach ( var item in items )
+            {
+                if ( batch == null || batch.Count == maxcount || batchSize + size( item ) > maxSize || !follows( batch[ batch.Count - 1 ], item ) )
+                {
+                    batches.Add( batch = new List<T>() );
+                    batchSize = 0;
+                }
+
+                batch.Add( item );
+                batchSize += size( item );
+            }
+
+            return batches;
+        }
     }
 }

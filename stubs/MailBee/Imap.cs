@@ -1,9 +1,30 @@
 // Stand-in for the MailBee.NET component, which no registry here serves: its IMAP client, handing
 // on to MailKit.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MailBee.Mime;
+using MailKit;
+using MailKit.Net.Imap;
+using MailKit.Search;
 
 namespace MailBee.ImapMail
 {
+    /// <summary>
+    /// The parts DownloadEnvelopes fetches; the UID always comes
+    /// </summary>
+    [Flags]
+    public enum EnvelopeParts
+    {
+        Uid = 0,
+        Flags = 1,
+        InternalDate = 2,
+        Rfc822Size = 4,
+        Envelope = 8
+    }
+
     /// <summary>
     /// A message's envelope
     /// </summary>
@@ -15,12 +36,12 @@ namespace MailBee.ImapMail
         public long Uid { get; set; }
 
         /// <summary>
-        /// The Date: header, MinValue when absent
+        /// The Date: header in UTC, MinValue when absent
         /// </summary>
         public DateTime Date { get; set; }
 
         /// <summary>
-        /// INTERNALDATE, MinValue when absent
+        /// INTERNALDATE in UTC, MinValue when absent
         /// </summary>
         public DateTime DateReceived { get; set; }
 
@@ -31,16 +52,222 @@ namespace MailBee.ImapMail
     }
 
     /// <summary>
-    /// A message status the server sent
+    /// A message status the server sent, such as a new message count (EXISTS)
     /// </summary>
     public class ImapMessageStatusEventArgs : EventArgs
     {
+        /// <summary>
+        /// Creates the arguments
+        /// </summary>
+        public ImapMessageStatusEventArgs( string statusID, long messageCount )
+        {
+            this.StatusID = statusID;
+            this.MessageCount = messageCount;
+        }
+
+        /// <summary>
+        /// The status, such as EXISTS
+        /// </summary>
+        public string StatusID { get; }
+
+        /// <summary>
+        /// The folder's message count
+        /// </summary>
+        public long MessageCount { get; }
     }
 
     /// <summary>
-    /// A server status the server sent
+    /// A server status the server sent, such as an alert
     /// </summary>
     public class ImapServerStatusEventArgs : EventArgs
     {
+        /// <summary>
+        /// Creates the arguments
+        /// </summary>
+        public ImapServerStatusEventArgs( string text )
+        {
+            this.Text = text;
+        }
+
+        /// <summary>
+        /// What the server said
+        /// </summary>
+        public string Text { get; }
+    }
+
+    /// <summary>
+    /// IMAP client; the message sets are UID sets such as "1,4:6"
+    /// </summary>
+    public class Imap : MailClient<ImapClient>
+    {
+        private static readonly MessageSummaryItems[] SummaryItems =
+            { MessageSummaryItems.Flags, MessageSummaryItems.InternalDate, MessageSummaryItems.Size, MessageSummaryItems.Envelope };
+
+        private IMailFolder folder;
+
+        private CancellationTokenSource idleDone;
+
+        private Task idle;
+
+        /// <summary>
+        /// Creates the client
+        /// </summary>
+        public Imap()
+        {
+            this.Client.Alert += ( sender, e ) => this.ServerStatus?.Invoke( this, new ImapServerStatusEventArgs( e.Message ) );
+        }
+
+        /// <summary>
+        /// Raised on a message status, such as EXISTS
+        /// </summary>
+        public event EventHandler<ImapMessageStatusEventArgs> MessageStatus;
+
+        /// <summary>
+        /// Raised on a server alert
+        /// </summary>
+        public event EventHandler<ImapServerStatusEventArgs> ServerStatus;
+
+        /// <summary>
+        /// An IDLE is running
+        /// </summary>
+        public bool IsIdle
+        {
+            get { return this.idle != null && !this.idle.IsCompleted; }
+        }
+
+        /// <summary>
+        /// The server offers IDLE
+        /// </summary>
+        public bool IsIdleSupported
+        {
+            get { return this.Client.Capabilities.HasFlag( ImapCapabilities.Idle ); }
+        }
+
+        /// <summary>
+        /// Selects a folder for reading and writing
+        /// </summary>
+        public bool SelectFolder( string folderName )
+        {
+            return this.Run( () =>
+            {
+                this.folder = this.Client.GetFolder( folderName );
+                this.folder.CountChanged -= this.OnCountChanged;
+                this.folder.CountChanged += this.OnCountChanged;
+                this.folder.Open( FolderAccess.ReadWrite );
+            } );
+        }
+
+        /// <summary>
+        /// Closes the selected folder, expunging what is marked deleted
+        /// </summary>
+        public bool Close()
+        {
+            return this.Run( () => this.folder.Close( true ) );
+        }
+
+        /// <summary>
+        /// The UIDs of all messages in the selected folder
+        /// </summary>
+        public List<long> Search()
+        {
+            return this.Run( () => this.folder.Search( SearchQuery.All ).Select( uid => (long) uid.Id ).ToList() );
+        }
+
+        /// <summary>
+        /// The envelopes of a UID set
+        /// </summary>
+        public List<Envelope> DownloadEnvelopes( string uidSet, EnvelopeParts parts )
+        {
+            var items = MessageSummaryItems.UniqueId;
+            for ( var i = 0; i < SummaryItems.Length; i++ )
+            {
+                items |= ( (int) parts & 1 << i ) != 0 ? SummaryItems[ i ] : 0;
+            }
+
+            return this.Run( () => this.folder.Fetch( Uids( uidSet ), items ).Select( summary => new Envelope
+            {
+                Uid = summary.UniqueId.Id,
+                Date = summary.Envelope?.Date?.UtcDateTime ?? DateTime.MinValue,
+                DateReceived = summary.InternalDate?.UtcDateTime ?? DateTime.MinValue,
+                Size = summary.Size ?? 0
+            } ).ToList() );
+        }
+
+        /// <summary>
+        /// The messages of a UID set, with their UID and size
+        /// </summary>
+        public List<MailMessage> DownloadEntireMessages( string uidSet )
+        {
+            return this.Run( () => this.folder.Fetch( Uids( uidSet ), MessageSummaryItems.UniqueId | MessageSummaryItems.Size ).Select(
+                summary => new MailMessage( this.folder.GetMessage( summary.UniqueId ) ) { UidOnServer = (long) summary.UniqueId.Id, SizeOnServer = summary.Size ?? 0 } ).ToList() );
+        }
+
+        /// <summary>
+        /// Marks the messages of a UID set deleted
+        /// </summary>
+        public bool DeleteMessages( string uidSet )
+        {
+            return this.Run( () => this.folder.AddFlags( Uids( uidSet ), MessageFlags.Deleted, true ) );
+        }
+
+        /// <summary>
+        /// Every folder's name, by its full name
+        /// </summary>
+        public Dictionary<string, string> DownloadFolders()
+        {
+            return this.Run( () => this.Client.GetFolders( this.Client.PersonalNamespaces[ 0 ] ).ToDictionary( f => f.FullName, f => f.Name ) );
+        }
+
+        /// <summary>
+        /// Appends a message to a folder
+        /// </summary>
+        public bool UploadMessage( MailMessage message, string folderName )
+        {
+            return this.Run( () => { this.Client.GetFolder( folderName ).Append( message.Mime ); } );
+        }
+
+        /// <summary>
+        /// Starts IDLE on the selected folder
+        /// </summary>
+        public IAsyncResult BeginIdle( AsyncCallback callback, object state )
+        {
+            this.idleDone = new CancellationTokenSource();
+            var done = this.idleDone.Token;
+            this.idle = Task.Factory.StartNew( s => this.Client.Idle( done ), state );
+            if ( callback != null )
+            {
+                this.idle.ContinueWith( task => callback( task ) );
+            }
+
+            return this.idle;
+        }
+
+        /// <summary>
+        /// Asks IDLE to end
+        /// </summary>
+        public void StopIdle()
+        {
+            this.idleDone.Cancel();
+        }
+
+        /// <summary>
+        /// Waits for IDLE to end
+        /// </summary>
+        public bool EndIdle()
+        {
+            return this.Run( () => this.idle.Wait() );
+        }
+
+        private static UniqueIdSet Uids( string uidSet )
+        {
+            UniqueIdSet uids;
+            UniqueIdSet.TryParse( uidSet, out uids );
+            return uids;
+        }
+
+        private void OnCountChanged( object sender, EventArgs e )
+        {
+            this.MessageStatus?.Invoke( this, new ImapMessageStatusEventArgs( "EXISTS", this.folder.Count ) );
+        }
     }
 }
