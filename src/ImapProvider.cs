@@ -92,18 +92,8 @@ namespace PELDEBEX.Library.Mail
     /// <summary>
     /// IMAP provider on MailBee's IMAP client
     /// </summary>
-    public class ImapProvider : IImapProvider
+    public class ImapProvider : MailProvider<Imap>, IImapProvider
     {
-        private Imap imap;
-
-        /// <summary>
-        /// Creates the provider with a fresh client
-        /// </summary>
-        public ImapProvider()
-        {
-            this.New();
-        }
-
         /// <summary>
         /// Raised on a message status from the server, such as a new message count while idling
         /// </summary>
@@ -115,39 +105,11 @@ namespace PELDEBEX.Library.Mail
         public event EventHandler<ImapServerStatusEventArgs> ServerStatus;
 
         /// <summary>
-        /// Raised when a call fails
-        /// </summary>
-        public event EventHandler<ErrorEventArgs> ErrorOccurred;
-
-        /// <summary>
-        /// The client is disposed
-        /// </summary>
-        public bool IsDisposed { get; private set; }
-
-        /// <summary>
-        /// A failed call throws; otherwise it returns false or null
-        /// </summary>
-        public bool ThrowExceptions
-        {
-            get { return this.imap.ThrowExceptions; }
-            set { this.imap.ThrowExceptions = value; }
-        }
-
-        /// <summary>
-        /// When TLS starts
-        /// </summary>
-        public SslStartupMode SslMode
-        {
-            get { return (SslStartupMode) this.imap.SslMode; }
-            set { this.imap.SslMode = (MailBee.Security.SslStartupMode) value; }
-        }
-
-        /// <summary>
         /// An IDLE is running
         /// </summary>
         public bool IsIdle
         {
-            get { return this.imap.IsIdle; }
+            get { return this.Client.IsIdle; }
         }
 
         /// <summary>
@@ -155,44 +117,17 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public bool IsIdleSupported
         {
-            get { return this.imap.IsIdleSupported; }
+            get { return this.Client.IsIdleSupported; }
         }
 
         /// <summary>
         /// Makes a fresh client and passes its events on
         /// </summary>
-        public void New()
+        public override void New()
         {
-            this.imap = new Imap();
-            this.imap.MessageStatus += ( sender, e ) => this.MessageStatus?.Invoke( this, e );
-            this.imap.ServerStatus += ( sender, e ) => this.ServerStatus?.Invoke( this, e );
-            this.imap.ErrorOccurred += ( sender, e ) => this.ErrorOccurred?.Invoke( this, e );
-            this.IsDisposed = false;
-        }
-
-        /// <summary>
-        /// Disposes the client
-        /// </summary>
-        public void Dispose()
-        {
-            this.imap.Dispose();
-            this.IsDisposed = true;
-        }
-
-        /// <summary>
-        /// Connects to the server
-        /// </summary>
-        public bool Connect( string serverName, int serverPort )
-        {
-            return this.imap.Connect( serverName, serverPort );
-        }
-
-        /// <summary>
-        /// Logs in
-        /// </summary>
-        public bool Login( string username, string password )
-        {
-            return this.imap.Login( username, password );
+            base.New();
+            this.Client.MessageStatus += ( sender, e ) => this.MessageStatus?.Invoke( this, e );
+            this.Client.ServerStatus += ( sender, e ) => this.ServerStatus?.Invoke( this, e );
         }
 
         /// <summary>
@@ -200,7 +135,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public bool SelectFolder( string folderPath )
         {
-            return this.imap.SelectFolder( folderPath );
+            return this.Client.SelectFolder( folderPath );
         }
 
         /// <summary>
@@ -208,7 +143,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public bool CloseFolder()
         {
-            return this.imap.Close();
+            return this.Client.Close();
         }
 
         /// <summary>
@@ -216,7 +151,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public IList<long> Search()
         {
-            return this.imap.Search();
+            return this.Client.Search();
         }
 
         /// <summary>
@@ -240,7 +175,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public IList<MailHeader> DownloadMailHeaders( string messageIndexSet )
         {
-            return this.imap.DownloadEnvelopes( messageIndexSet, (MailBee.ImapMail.EnvelopeParts) EnvelopeParts.MailBeeEnvelope )
+            return this.Client.DownloadEnvelopes( messageIndexSet, (MailBee.ImapMail.EnvelopeParts) EnvelopeParts.MailBeeEnvelope )
                        ?.Select( envelope => new MailHeader( envelope ) ).ToList();
         }
 
@@ -259,7 +194,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public IList<IMailMessage> DownloadEntireMessages( string messageIndexSet )
         {
-            return this.imap.DownloadEntireMessages( messageIndexSet )?.Select( message => (IMailMessage) new MailMessage( message ) ).ToList();
+            return this.Client.DownloadEntireMessages( messageIndexSet )?.Select( message => (IMailMessage) new MailMessage( message ) ).ToList();
         }
 
         /// <summary>
@@ -267,7 +202,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public IAsyncResult BeginIdle( AsyncCallback callback, object state )
         {
-            return this.imap.BeginIdle( callback, state );
+            return this.Client.BeginIdle( callback, state );
         }
 
         /// <summary>
@@ -275,7 +210,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public bool DeleteMessages( string messageIndexSet )
         {
-            return this.imap.DeleteMessages( messageIndexSet );
+            return this.Client.DeleteMessages( messageIndexSet );
         }
 
         /// <summary>
@@ -283,7 +218,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public void StopIdle()
         {
-            this.imap.StopIdle();
+            this.Client.StopIdle();
         }
 
         /// <summary>
@@ -291,15 +226,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public bool EndIdle()
         {
-            return this.imap.EndIdle();
-        }
-
-        /// <summary>
-        /// Logs out and disconnects
-        /// </summary>
-        public bool Disconnect()
-        {
-            return this.imap.Disconnect();
+            return this.Client.EndIdle();
         }
 
         /// <summary>
@@ -307,7 +234,7 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public IList<ImapMailFolder> LoadAllFolders()
         {
-            return this.imap.DownloadFolders()?.Select( folder => new ImapMailFolder { Name = folder.Value, FullPath = folder.Key } ).ToList();
+            return this.Client.DownloadFolders()?.Select( folder => new ImapMailFolder { Name = folder.Value, FullPath = folder.Key } ).ToList();
         }
 
         /// <summary>
@@ -323,39 +250,8 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public void UploadMessage( string folderName, string filename )
         {
-            this.imap.UploadMessage( new MailMessage( filename ).MailBeeMessage, folderName );
-        }
-
-        /// <summary>
-        /// Why the last failed call failed
-        /// </summary>
-        public string GetErrorDescription()
-        {
-            return this.imap.GetErrorDescription();
-        }
-
-        /// <summary>
-        /// Splits items in order into batches of at most maxcount whose sizes add up to at most maxSize, an
-        /// item larger than maxSize alone; follows tells whether an item may join the batch after the last
-        /// </summary>
-        internal static IList<IList<T>> Batch<T>( IEnumerable<T> items, int maxcount, long maxSize, Func<T, long> size, Func<T, T, bool> follows )
-        {
-            var batches = new List<IList<T>>();
-            IList<T> batch = null;
-            long batchSize = 0;
-            foreach ( var item in items )
-            {
-                if ( batch == null || batch.Count == maxcount || batchSize + size( item ) > maxSize || !follows( batch[ batch.Count - 1 ], item ) )
-                {
-                    batches.Add( batch = new List<T>() );
-                    batchSize = 0;
-                }
-
-                batch.Add( item );
-                batchSize += size( item );
-            }
-
-            return batches;
+            this.Client.UploadMessage( new MailMessage( filename ).MailBeeMessage, folderName );
         }
     }
 }
+

@@ -30,24 +30,12 @@ namespace MailBee.ImapMail
     /// </summary>
     public class Envelope
     {
-        /// <summary>
-        /// UID
-        /// </summary>
         public long Uid { get; set; }
 
-        /// <summary>
-        /// The Date: header in UTC, MinValue when absent
-        /// </summary>
         public DateTime Date { get; set; }
 
-        /// <summary>
-        /// INTERNALDATE in UTC, MinValue when absent
-        /// </summary>
         public DateTime DateReceived { get; set; }
 
-        /// <summary>
-        /// RFC822.SIZE
-        /// </summary>
         public long Size { get; set; }
     }
 
@@ -56,23 +44,14 @@ namespace MailBee.ImapMail
     /// </summary>
     public class ImapMessageStatusEventArgs : EventArgs
     {
-        /// <summary>
-        /// Creates the arguments
-        /// </summary>
         public ImapMessageStatusEventArgs( string statusID, long messageCount )
         {
             this.StatusID = statusID;
             this.MessageCount = messageCount;
         }
 
-        /// <summary>
-        /// The status, such as EXISTS
-        /// </summary>
         public string StatusID { get; }
 
-        /// <summary>
-        /// The folder's message count
-        /// </summary>
         public long MessageCount { get; }
     }
 
@@ -81,24 +60,18 @@ namespace MailBee.ImapMail
     /// </summary>
     public class ImapServerStatusEventArgs : EventArgs
     {
-        /// <summary>
-        /// Creates the arguments
-        /// </summary>
         public ImapServerStatusEventArgs( string text )
         {
             this.Text = text;
         }
 
-        /// <summary>
-        /// What the server said
-        /// </summary>
         public string Text { get; }
     }
 
     /// <summary>
     /// IMAP client; the message sets are UID sets such as "1,4:6"
     /// </summary>
-    public class Imap : MailClient<ImapClient>
+    public class Imap : MailClient
     {
         private static readonly MessageSummaryItems[] SummaryItems =
             { MessageSummaryItems.Flags, MessageSummaryItems.InternalDate, MessageSummaryItems.Size, MessageSummaryItems.Envelope };
@@ -109,43 +82,30 @@ namespace MailBee.ImapMail
 
         private Task idle;
 
-        /// <summary>
-        /// Creates the client
-        /// </summary>
-        public Imap()
+        public Imap() : base( new ImapClient() )
         {
             this.Client.Alert += ( sender, e ) => this.ServerStatus?.Invoke( this, new ImapServerStatusEventArgs( e.Message ) );
         }
 
-        /// <summary>
-        /// Raised on a message status, such as EXISTS
-        /// </summary>
         public event EventHandler<ImapMessageStatusEventArgs> MessageStatus;
 
-        /// <summary>
-        /// Raised on a server alert
-        /// </summary>
         public event EventHandler<ImapServerStatusEventArgs> ServerStatus;
 
-        /// <summary>
-        /// An IDLE is running
-        /// </summary>
+        private ImapClient Client
+        {
+            get { return (ImapClient) this.Service; }
+        }
+
         public bool IsIdle
         {
             get { return this.idle != null && !this.idle.IsCompleted; }
         }
 
-        /// <summary>
-        /// The server offers IDLE
-        /// </summary>
         public bool IsIdleSupported
         {
             get { return this.Client.Capabilities.HasFlag( ImapCapabilities.Idle ); }
         }
 
-        /// <summary>
-        /// Selects a folder for reading and writing
-        /// </summary>
         public bool SelectFolder( string folderName )
         {
             return this.Run( () =>
@@ -157,25 +117,16 @@ namespace MailBee.ImapMail
             } );
         }
 
-        /// <summary>
-        /// Closes the selected folder, expunging what is marked deleted
-        /// </summary>
         public bool Close()
         {
             return this.Run( () => this.folder.Close( true ) );
         }
 
-        /// <summary>
-        /// The UIDs of all messages in the selected folder
-        /// </summary>
         public List<long> Search()
         {
             return this.Run( () => this.folder.Search( SearchQuery.All ).Select( uid => (long) uid.Id ).ToList() );
         }
 
-        /// <summary>
-        /// The envelopes of a UID set
-        /// </summary>
         public List<Envelope> DownloadEnvelopes( string uidSet, EnvelopeParts parts )
         {
             var items = MessageSummaryItems.UniqueId;
@@ -193,42 +144,27 @@ namespace MailBee.ImapMail
             } ).ToList() );
         }
 
-        /// <summary>
-        /// The messages of a UID set, with their UID and size
-        /// </summary>
         public List<MailMessage> DownloadEntireMessages( string uidSet )
         {
             return this.Run( () => this.folder.Fetch( Uids( uidSet ), MessageSummaryItems.UniqueId | MessageSummaryItems.Size ).Select(
                 summary => new MailMessage( this.folder.GetMessage( summary.UniqueId ) ) { UidOnServer = (long) summary.UniqueId.Id, SizeOnServer = summary.Size ?? 0 } ).ToList() );
         }
 
-        /// <summary>
-        /// Marks the messages of a UID set deleted
-        /// </summary>
         public bool DeleteMessages( string uidSet )
         {
             return this.Run( () => this.folder.AddFlags( Uids( uidSet ), MessageFlags.Deleted, true ) );
         }
 
-        /// <summary>
-        /// Every folder's name, by its full name
-        /// </summary>
         public Dictionary<string, string> DownloadFolders()
         {
             return this.Run( () => this.Client.GetFolders( this.Client.PersonalNamespaces[ 0 ] ).ToDictionary( f => f.FullName, f => f.Name ) );
         }
 
-        /// <summary>
-        /// Appends a message to a folder
-        /// </summary>
         public bool UploadMessage( MailMessage message, string folderName )
         {
             return this.Run( () => { this.Client.GetFolder( folderName ).Append( message.Mime ); } );
         }
 
-        /// <summary>
-        /// Starts IDLE on the selected folder
-        /// </summary>
         public IAsyncResult BeginIdle( AsyncCallback callback, object state )
         {
             this.idleDone = new CancellationTokenSource();
@@ -242,17 +178,11 @@ namespace MailBee.ImapMail
             return this.idle;
         }
 
-        /// <summary>
-        /// Asks IDLE to end
-        /// </summary>
         public void StopIdle()
         {
             this.idleDone.Cancel();
         }
 
-        /// <summary>
-        /// Waits for IDLE to end
-        /// </summary>
         public bool EndIdle()
         {
             return this.Run( () => this.idle.Wait() );

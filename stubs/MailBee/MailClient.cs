@@ -10,68 +10,49 @@ namespace MailBee
     /// <summary>
     /// A session with a mail server: its settings, connecting, logging in and error handling
     /// </summary>
-    public abstract class MailClient<T> : IDisposable where T : MailService, new()
+    public abstract class MailClient : IDisposable
     {
         private static readonly SecureSocketOptions[] SocketOptions =
             { SecureSocketOptions.None, SecureSocketOptions.SslOnConnect, SecureSocketOptions.StartTls, SecureSocketOptions.StartTlsWhenAvailable };
 
         private string errorDescription;
 
-        /// <summary>
-        /// A failed call throws; otherwise it returns false or null
-        /// </summary>
         public bool ThrowExceptions { get; set; } = true;
 
-        /// <summary>
-        /// When TLS starts
-        /// </summary>
         public SslStartupMode SslMode { get; set; }
 
-        /// <summary>
-        /// Raised when a call fails
-        /// </summary>
         public event EventHandler<ErrorEventArgs> ErrorOccurred;
 
-        internal T Client { get; } = new T();
+        internal MailClient( MailService service )
+        {
+            this.Service = service;
+        }
 
-        /// <summary>
-        /// Connects to the server
-        /// </summary>
+        internal MailService Service { get; }
+
         public bool Connect( string serverName, int port )
         {
-            return this.Run( () => this.Client.Connect( serverName, port, SocketOptions[ (int) this.SslMode ] ) );
+            return this.Run( () => this.Service.Connect( serverName, port, SocketOptions[ (int) this.SslMode ] ) );
         }
 
-        /// <summary>
-        /// Logs in with what the server offers
-        /// </summary>
         public bool Login( string username, string password )
         {
-            return this.Run( () => this.Client.Authenticate( username, password ) );
+            return this.Run( () => this.Service.Authenticate( username, password ) );
         }
 
-        /// <summary>
-        /// Ends the session politely
-        /// </summary>
         public bool Disconnect()
         {
-            return this.Run( () => this.Client.Disconnect( true ) );
+            return this.Run( () => this.Service.Disconnect( true ) );
         }
 
-        /// <summary>
-        /// Why the last failed call failed
-        /// </summary>
         public string GetErrorDescription()
         {
             return this.errorDescription;
         }
 
-        /// <summary>
-        /// Releases the connection
-        /// </summary>
         public void Dispose()
         {
-            this.Client.Dispose();
+            this.Service.Dispose();
         }
 
         internal bool Run( Action action )
@@ -108,17 +89,11 @@ namespace MailBee
     /// </summary>
     public class ErrorEventArgs : EventArgs
     {
-        /// <summary>
-        /// Creates the arguments
-        /// </summary>
         public ErrorEventArgs( Exception reason )
         {
             this.Reason = reason;
         }
 
-        /// <summary>
-        /// The exception
-        /// </summary>
         public Exception Reason { get; }
     }
 }

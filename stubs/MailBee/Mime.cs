@@ -37,14 +37,8 @@ namespace MailBee.Mime
     /// </summary>
     public class MessageParserConfig
     {
-        /// <summary>
-        /// Dates are read as UTC, otherwise as local time
-        /// </summary>
         public bool DatesAsUtc { get; set; }
 
-        /// <summary>
-        /// LoadMessage reads the header only
-        /// </summary>
         public bool ParseHeaderOnly { get; set; }
     }
 
@@ -53,28 +47,16 @@ namespace MailBee.Mime
     /// </summary>
     public class EmailAddress
     {
-        /// <summary>
-        /// Creates the address
-        /// </summary>
         public EmailAddress( string email, string displayName )
         {
             this.Email = email ?? string.Empty;
             this.DisplayName = displayName;
         }
 
-        /// <summary>
-        /// The bare address, empty when there is none
-        /// </summary>
         public string Email { get; }
 
-        /// <summary>
-        /// The display name
-        /// </summary>
         public string DisplayName { get; }
 
-        /// <summary>
-        /// The address as a header writes it
-        /// </summary>
         public string AsString
         {
             get { return new MailboxAddress( this.DisplayName, this.Email ).ToString(); }
@@ -86,9 +68,6 @@ namespace MailBee.Mime
     /// </summary>
     public class MailMessage : IDisposable
     {
-        /// <summary>
-        /// Creates an empty message
-        /// </summary>
         public MailMessage() : this( new MimeMessage() )
         {
         }
@@ -100,24 +79,12 @@ namespace MailBee.Mime
 
         internal MimeMessage Mime { get; private set; }
 
-        /// <summary>
-        /// Parser settings
-        /// </summary>
         public MessageParserConfig Parser { get; } = new MessageParserConfig();
 
-        /// <summary>
-        /// The UID a server gave the message, set by the protocol clients
-        /// </summary>
         public object UidOnServer { get; set; }
 
-        /// <summary>
-        /// The size a server gave the message, set by the protocol clients
-        /// </summary>
         public long SizeOnServer { get; set; }
 
-        /// <summary>
-        /// The first From: address, empty when there is none
-        /// </summary>
         public EmailAddress From
         {
             get
@@ -132,93 +99,60 @@ namespace MailBee.Mime
             }
         }
 
-        /// <summary>
-        /// The To: addresses
-        /// </summary>
         public InternetAddressList To
         {
             get { return this.Mime.To; }
         }
 
-        /// <summary>
-        /// The headers, top down
-        /// </summary>
         public HeaderList Headers
         {
             get { return this.Mime.Headers; }
         }
 
-        /// <summary>
-        /// The attachments and attached messages
-        /// </summary>
         public IList<MimeEntity> Attachments
         {
             get { return this.Mime.BodyParts.Where( part => part.IsAttachment || part is MessagePart ).ToList(); }
         }
 
-        /// <summary>
-        /// Subject
-        /// </summary>
         public string Subject
         {
             get { return this.Mime.Subject; }
             set { this.Mime.Subject = value; }
         }
 
-        /// <summary>
-        /// Message-ID
-        /// </summary>
         public string MessageID
         {
             get { return this.Mime.MessageId; }
             set { this.Mime.MessageId = value; }
         }
 
-        /// <summary>
-        /// The charset of the first text part
-        /// </summary>
         public string Charset
         {
             get { return this.Mime.BodyParts.OfType<TextPart>().FirstOrDefault()?.ContentType.Charset; }
         }
 
-        /// <summary>
-        /// The plain text body
-        /// </summary>
         public string BodyPlainText
         {
             get { return this.Mime.TextBody; }
             set { this.SetBody( MessageBodyType.Plain, Encoding.UTF8, value ); }
         }
 
-        /// <summary>
-        /// The Date: header, MinValue when absent
-        /// </summary>
         public DateTime Date
         {
             get { return this.ParseDate( this.Mime.Headers[ HeaderId.Date ] ); }
             set { this.Mime.Date = value; }
         }
 
-        /// <summary>
-        /// The date of the newest Received: header, MinValue when absent
-        /// </summary>
         public DateTime DateReceived
         {
             get { return this.ParseDate( this.Mime.Headers[ HeaderId.Received ] ); }
         }
 
-        /// <summary>
-        /// The Resent-Date: header, MinValue when absent
-        /// </summary>
         public DateTime DateSent
         {
             get { return this.ParseDate( this.Mime.Headers[ HeaderId.ResentDate ] ); }
         }
 
-        /// <summary>
-        /// Parses a message file, only its header when Parser.ParseHeaderOnly is set
-        /// </summary>
         public void LoadMessage( string filename )
         {
             using ( var stream = File.OpenRead( filename ) )
@@ -229,18 +163,12 @@ namespace MailBee.Mime
             }
         }
 
-        /// <summary>
-        /// Writes the message to a file
-        /// </summary>
         public bool SaveMessage( string filename )
         {
             this.Mime.WriteTo( filename );
             return true;
         }
 
-        /// <summary>
-        /// A separate copy of the message
-        /// </summary>
         public MailMessage Clone()
         {
             var stream = new MemoryStream();
@@ -249,9 +177,6 @@ namespace MailBee.Mime
             return new MailMessage( MimeMessage.Load( stream ) );
         }
 
-        /// <summary>
-        /// Makes a text or HTML file the message body
-        /// </summary>
         public void LoadBodyText( string filename, MessageBodyType bodyType, Encoding encoding, ImportBodyOptions options )
         {
             var text = File.ReadAllText( filename, encoding );
@@ -263,9 +188,6 @@ namespace MailBee.Mime
             this.SetBody( bodyType, encoding, text );
         }
 
-        /// <summary>
-        /// Releases the message
-        /// </summary>
         public void Dispose()
         {
             this.Mime.Dispose();
@@ -295,9 +217,6 @@ namespace MailBee.Mime
     /// </summary>
     public static class MimeExtensions
     {
-        /// <summary>
-        /// Replaces the first header of that name, or adds another
-        /// </summary>
         public static void Add( this HeaderList headers, string name, string value, bool overwrite )
         {
             if ( overwrite )
@@ -310,17 +229,11 @@ namespace MailBee.Mime
             }
         }
 
-        /// <summary>
-        /// Adds an address
-        /// </summary>
         public static void Add( this InternetAddressList list, string email, string displayName )
         {
             list.Add( new MailboxAddress( displayName, email ) );
         }
 
-        /// <summary>
-        /// The message an attachment holds, null when it holds none
-        /// </summary>
         public static MailMessage GetEncapsulatedMessage( this MimeEntity attachment )
         {
             var part = attachment as MessagePart;
