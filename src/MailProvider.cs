@@ -102,8 +102,8 @@ namespace PELDEBEX.Library.Mail
         }
 
         /// <summary>
-        /// Splits items in order into batches of at most maxcount whose sizes add up to at most maxSize, an
-        /// item larger than maxSize alone; follows tells whether an item may come after the batch's last
+        /// Items in order, in batches of at most maxcount and maxSize, a larger item alone; follows tells
+        /// whether an item may come after the batch's last
         /// </summary>
         internal static IList<IList<T>> Batch<T>( IEnumerable<T> items, int maxcount, long maxSize, Func<T, long> size, Func<T, T, bool> follows )
         {

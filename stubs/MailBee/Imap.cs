@@ -12,9 +12,6 @@ using MailKit.Search;
 
 namespace MailBee.ImapMail
 {
-    /// <summary>
-    /// The parts DownloadEnvelopes fetches; the UID always comes
-    /// </summary>
     [Flags]
     public enum EnvelopeParts
     {
@@ -25,9 +22,6 @@ namespace MailBee.ImapMail
         Envelope = 8
     }
 
-    /// <summary>
-    /// A message's envelope
-    /// </summary>
     public class Envelope
     {
         public long Uid { get; set; }
@@ -39,25 +33,16 @@ namespace MailBee.ImapMail
         public long Size { get; set; }
     }
 
-    /// <summary>
-    /// A message status the server sent, such as a new message count (EXISTS)
-    /// </summary>
     public class ImapMessageStatusEventArgs : EventArgs
     {
-        public ImapMessageStatusEventArgs( string statusID, long messageCount )
+        public ImapMessageStatusEventArgs( long messageCount )
         {
-            this.StatusID = statusID;
             this.MessageCount = messageCount;
         }
-
-        public string StatusID { get; }
 
         public long MessageCount { get; }
     }
 
-    /// <summary>
-    /// A server status the server sent, such as an alert
-    /// </summary>
     public class ImapServerStatusEventArgs : EventArgs
     {
         public ImapServerStatusEventArgs( string text )
@@ -197,7 +182,7 @@ namespace MailBee.ImapMail
 
         private void OnCountChanged( object sender, EventArgs e )
         {
-            this.MessageStatus?.Invoke( this, new ImapMessageStatusEventArgs( "EXISTS", this.folder.Count ) );
+            this.MessageStatus?.Invoke( this, new ImapMessageStatusEventArgs( this.folder.Count ) );
         }
     }
 }

@@ -7,9 +7,6 @@ using MailKit.Security;
 
 namespace MailBee
 {
-    /// <summary>
-    /// A session with a mail server: its settings, connecting, logging in and error handling
-    /// </summary>
     public abstract class MailClient : IDisposable
     {
         private static readonly SecureSocketOptions[] SocketOptions =
@@ -84,9 +81,6 @@ namespace MailBee
         }
     }
 
-    /// <summary>
-    /// The error a client met
-    /// </summary>
     public class ErrorEventArgs : EventArgs
     {
         public ErrorEventArgs( Exception reason )
@@ -100,9 +94,6 @@ namespace MailBee
 
 namespace MailBee.Security
 {
-    /// <summary>
-    /// When TLS starts
-    /// </summary>
     public enum SslStartupMode
     {
         Manual,

@@ -11,9 +11,6 @@ using MimeKit.Utils;
 
 namespace MailBee.Mime
 {
-    /// <summary>
-    /// Body formats
-    /// </summary>
     public enum MessageBodyType
     {
         Plain,
@@ -26,15 +23,11 @@ namespace MailBee.Mime
     [Flags]
     public enum ImportBodyOptions
     {
-        None = 0,
         KillMsoStyles = 1,
         CleanHtmlCode = 2,
         KeepRelativeReferences = 4
     }
 
-    /// <summary>
-    /// How messages are parsed
-    /// </summary>
     public class MessageParserConfig
     {
         public bool DatesAsUtc { get; set; }
@@ -42,9 +35,6 @@ namespace MailBee.Mime
         public bool ParseHeaderOnly { get; set; }
     }
 
-    /// <summary>
-    /// An e-mail address with its display name
-    /// </summary>
     public class EmailAddress
     {
         public EmailAddress( string email, string displayName )
@@ -63,9 +53,6 @@ namespace MailBee.Mime
         }
     }
 
-    /// <summary>
-    /// An e-mail message
-    /// </summary>
     public class MailMessage : IDisposable
     {
         public MailMessage() : this( new MimeMessage() )
@@ -212,9 +199,6 @@ namespace MailBee.Mime
         }
     }
 
-    /// <summary>
-    /// The calls the library makes on MimeKit's lists and parts
-    /// </summary>
     public static class MimeExtensions
     {
         public static void Add( this HeaderList headers, string name, string value, bool overwrite )

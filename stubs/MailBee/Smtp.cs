@@ -6,9 +6,6 @@ using MailKit.Net.Smtp;
 
 namespace MailBee.SmtpMail
 {
-    /// <summary>
-    /// What TestSend found
-    /// </summary>
     public enum TestSendResult
     {
         OK,
@@ -17,9 +14,6 @@ namespace MailBee.SmtpMail
         RecipientRejected
     }
 
-    /// <summary>
-    /// SMTP client
-    /// </summary>
     public class Smtp : MailClient
     {
         public Smtp() : base( new Session() )

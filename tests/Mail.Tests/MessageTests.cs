@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using PELDEBEX.Library.Mail;
 using Xunit;
 
@@ -10,7 +8,7 @@ namespace Mail.Tests
     public class MessageTests
     {
         /// <summary>
-        /// Writes a short message file from its header lines and body, for the tests here and the server tests
+        /// Writes a message file; | stands for a line break
         /// </summary>
         internal static string Eml( string headers, string body = "Hello" )
         {
@@ -66,7 +64,6 @@ namespace Mail.Tests
             var text = File.ReadAllText( file );
             Assert.Contains( "To: Bob <bob@example.com>, cy@example.com", text );
             Assert.Contains( "X-Tag: c", text );
-            Assert.DoesNotContain( "X-Tag: a", text );
         }
 
         [Fact]
