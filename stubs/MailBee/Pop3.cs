@@ -11,7 +11,7 @@ using MimeKit;
 namespace MailBee
 {
     /// <summary>
-    /// Login methods; the SASL methods take the bits from 4 up, in the order of Pop3's SaslMechanisms
+    /// SASL methods take the bits from 4 up, in SaslMechanisms' order
     /// </summary>
     [Flags]
     public enum AuthenticationMethods

@@ -15,7 +15,7 @@ namespace Mail.Tests
         internal const string Host = "127.0.0.1";
 
         /// <summary>
-        /// A provider logged in as that user, after uploading the messages with these subjects to its INBOX
+        /// Logged in as user, after uploading these subjects to its INBOX
         /// </summary>
         internal static ImapProvider Imap( string user, params string[] subjects )
         {

@@ -49,6 +49,7 @@ namespace Mail.Tests
             message.Subject = "Plans";
             message.BodyPlainText = "Text";
             message.MessageId = "2@example.com";
+            message.Date = new DateTime( 2026, 12, 1, 0, 0, 0, DateTimeKind.Utc );
             message.AddHeader( "X-Tag", "a" );
             message.AddHeader( "X-Tag", "b", true );
             message.AddHeader( "X-Tag", "c", false );
@@ -60,6 +61,7 @@ namespace Mail.Tests
             Assert.Equal( "Plans", read.Subject );
             Assert.Equal( "Text", read.BodyPlainText.TrimEnd() );
             Assert.Equal( "2@example.com", read.MessageId );
+            Assert.Equal( new DateTime( 2026, 12, 1 ), read.Date );
             Assert.Equal( "b", read.GetHeader( "X-Tag" ) );
             var text = File.ReadAllText( file );
             Assert.Contains( "To: Bob <bob@example.com>, cy@example.com", text );
