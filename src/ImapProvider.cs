@@ -250,7 +250,8 @@ namespace PELDEBEX.Library.Mail
         /// </summary>
         public void UploadMessage( string folderName, string filename )
         {
-            this.Client.UploadMessage( new MailMessage( filename ).MailBeeMessage, folderName );
+            using var message = new MailMessage( filename );
+            this.Client.UploadMessage( message.MailBeeMessage, folderName );
         }
     }
 }

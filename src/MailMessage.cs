@@ -265,10 +265,8 @@ namespace PELDEBEX.Library.Mail
         /// <returns>A mail message with the attachment values</returns>
         public MailMessage GetAttachedMessage( int index = 0 )
         {
-            // The index is used only when there is exactly one attachment. Any other count,
-            // including zero, returns a clone of the whole message, so an index other than 0 fails
-            // on a single attachment and is ignored otherwise.
-            var mailMessage = this.mailMessage.Attachments.Count == 1
+            // Without an attachment at the index, this returns a clone of the whole message.
+            var mailMessage = this.mailMessage.Attachments.Count > index
                                  ? this.mailMessage.Attachments[index].GetEncapsulatedMessage()
                                  : this.mailMessage.Clone();
 
@@ -316,10 +314,10 @@ namespace PELDEBEX.Library.Mail
         /// <param name="messageBodyType">Flag to indicate if the resulting confirmation mail should contain as HTML or Plaintext</param>
         public void LoadBodyText( string htmlFilename, MessageBodyType messageBodyType = MessageBodyType.Html)
         {
-            // The import strips MSO styles and cleans the HTML, but keeps relative references, so
-            // image paths stay relative to the html file.
+            // The import strips MSO styles, cleans the HTML and embeds the files, such as images,
+            // that it references by relative path.
             const ImportBodyOptions importOptions =
-                ImportBodyOptions.KillMsoStyles | ImportBodyOptions.CleanHtmlCode | ImportBodyOptions.KeepRelativeReferences;
+                ImportBodyOptions.KillMsoStyles | ImportBodyOptions.CleanHtmlCode | ImportBodyOptions.ImportRelatedFiles;
 
             mailMessage.LoadBodyText( htmlFilename, (global::MailBee.Mime.MessageBodyType) messageBodyType, System.Text.Encoding.UTF8, importOptions);
         }

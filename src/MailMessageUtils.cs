@@ -4,9 +4,8 @@ namespace PELDEBEX.Library.Mail
     {
         public string GetFromEmailAddress( string emailFile )
         {
-            // Only the header is parsed, which is enough for From and avoids reading the body. The
-            // message is not disposed after use.
-            var mailMessage = new global::MailBee.Mime.MailMessage { Parser = { ParseHeaderOnly = true } };
+            // Only the header is parsed, which is enough for From and avoids reading the body.
+            using var mailMessage = new global::MailBee.Mime.MailMessage { Parser = { ParseHeaderOnly = true } };
 
             mailMessage.LoadMessage( emailFile );
 

@@ -70,7 +70,7 @@ namespace MailBee
             catch ( Exception e )
             {
                 this.errorDescription = e.Message;
-                this.ErrorOccurred?.Invoke( this, new ErrorEventArgs( e ) );
+                this.ErrorOccurred?.Invoke( this, new ErrorEventArgs() );
                 if ( this.ThrowExceptions )
                 {
                     throw;
@@ -83,12 +83,6 @@ namespace MailBee
 
     public class ErrorEventArgs : EventArgs
     {
-        public ErrorEventArgs( Exception reason )
-        {
-            this.Reason = reason;
-        }
-
-        public Exception Reason { get; }
     }
 }
 

@@ -17,15 +17,12 @@ namespace MailBee.Mime
         Html
     }
 
-    /// <summary>
-    /// How LoadBodyText treats HTML; only KillMsoStyles changes the text here
-    /// </summary>
     [Flags]
     public enum ImportBodyOptions
     {
         KillMsoStyles = 1,
         CleanHtmlCode = 2,
-        KeepRelativeReferences = 4
+        ImportRelatedFiles = 4
     }
 
     public class MessageParserConfig
@@ -167,12 +164,24 @@ namespace MailBee.Mime
         public void LoadBodyText( string filename, MessageBodyType bodyType, Encoding encoding, ImportBodyOptions options )
         {
             var text = File.ReadAllText( filename, encoding );
+            var related = new BodyBuilder().LinkedResources;
             if ( bodyType == MessageBodyType.Html && options.HasFlag( ImportBodyOptions.KillMsoStyles ) )
             {
                 text = Regex.Replace( text, @"mso-[\w-]+\s*:[^;""']*;?\s*", string.Empty );
             }
 
+            if ( bodyType == MessageBodyType.Html && options.HasFlag( ImportBodyOptions.ImportRelatedFiles ) )
+            {
+                text = Regex.Replace( text, @"(?<=src="")[^"":]+(?="")", file =>
+                    "cid:" + ( related.Add( Path.Combine( Path.GetDirectoryName( filename ), file.Value ) ).ContentId = MimeUtils.GenerateMessageId() ) );
+            }
+
             this.SetBody( bodyType, encoding, text );
+            if ( related.Count > 0 )
+            {
+                related.Insert( 0, this.Mime.Body );
+                this.Mime.Body = new MultipartRelated( related.ToArray() );
+            }
         }
 
         public void Dispose()

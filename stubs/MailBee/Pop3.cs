@@ -24,9 +24,6 @@ namespace MailBee
 
 namespace MailBee.Pop3Mail
 {
-    /// <summary>
-    /// POP3 client; messages are numbered from 1
-    /// </summary>
     public class Pop3 : MailClient
     {
         private static readonly string[] SaslMechanisms =

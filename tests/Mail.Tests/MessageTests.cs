@@ -73,13 +73,14 @@ namespace Mail.Tests
         {
             var message = new MailMessage();
             var html = Path.GetTempFileName();
-            File.WriteAllText( html, "<p style=\"mso-line-height: 1; color: red\">Hi</p>" );
+            File.WriteAllText( html + ".gif", "GIF" );
+            File.WriteAllText( html, "<p style=\"mso-line-height: 1; color: red\">Hi</p><img src=\"" + Path.GetFileName( html ) + ".gif\">" );
             message.LoadBodyText( html );
             var file = Path.GetTempFileName();
             message.Save( file );
             var text = File.ReadAllText( file );
             Assert.Contains( "text/html", text );
-            Assert.Contains( "<p style=\"color: red\">Hi</p>", text );
+            Assert.Contains( "<p style=\"color: red\">Hi</p><img src=\"cid:", text );
 
             message.LoadBodyText( html, MessageBodyType.Plain );
             Assert.Equal( File.ReadAllText( html ), message.BodyPlainText );

@@ -6,9 +6,6 @@ using Xunit;
 
 namespace Mail.Tests
 {
-    /// <summary>
-    /// Against the dovecot that tests/mailserver starts; each test takes its own user
-    /// </summary>
     public class Pop3Tests
     {
         private static Pop3Provider Pop3( string user )
