@@ -164,7 +164,7 @@ namespace MailBee.Mime
         public void LoadBodyText( string filename, MessageBodyType bodyType, Encoding encoding, ImportBodyOptions options )
         {
             var text = File.ReadAllText( filename, encoding );
-            var related = new BodyBuilder().LinkedResources;
+            var related = new AttachmentCollection( true );
             if ( bodyType == MessageBodyType.Html && options.HasFlag( ImportBodyOptions.KillMsoStyles ) )
             {
                 text = Regex.Replace( text, @"mso-[\w-]+\s*:[^;""']*;?\s*", string.Empty );
