@@ -21,7 +21,6 @@ namespace PELDEBEX.Library.Mail
 
         #endregion
 
-        // DevSupport V2: Start
         System.DateTime Date { get; set; }
 
         /// <summary>
@@ -41,6 +40,5 @@ namespace PELDEBEX.Library.Mail
         /// The body type defaults to Html.
         /// </summary>
         void LoadBodyText(string htmlFilename, MessageBodyType messageBodyType = MessageBodyType.Html);
-        // DevSupport V2: End
     }
 }
